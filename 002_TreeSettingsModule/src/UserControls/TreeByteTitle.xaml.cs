@@ -48,7 +48,7 @@ namespace TreeSettingsModule.UserControls
 
 
         /// <summary>
-        /// Defaults to false through the metadata below; the XAML panel style turns this into
+        /// Defaults to false through the metadata below; the XAML TreeViewItem style turns this into
         /// Visibility.
         /// </summary>
         public bool Visible

@@ -49,7 +49,7 @@ namespace TreeSettingsModule.UserControls
 
 
         /// <summary>
-        /// Defaults to false through the metadata below; the XAML panel style turns this into
+        /// Defaults to false through the metadata below; the XAML TreeViewItem style turns this into
         /// Visibility.
         /// </summary>
         public bool Visible
