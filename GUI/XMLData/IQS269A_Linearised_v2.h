@@ -1,0 +1,19 @@
+/* Inductive coil demo settings for the IQS269A */
+#define SYSTEM_CONTROL_0                          0x06
+#define SYSTEM_CONTROL_1                          0x10
+#define CH0_SETUP                                 0x77
+#define CH1_SETUP                                 0x77
+#define CH0_ATI                                   0x60
+#define CH1_ATI                                   0x60
+#define CAP_CALC_SETUP                            0x58
+#define TIMEOUT_SETUP                             0xC8
+#define TIMEOUT                                   0x80
+#define COUNT_LIMIT_LOW                           0x00
+#define COUNT_LIMIT_HIGH                          0x08
+#define CHANNEL_SELECT                            0x07
+#define CHANNEL_ENABLE                            0x07
+#define PROX_THRESHOLD                            0x80
+#define PROX_THRESHOLD_HIGH                       0x01
+#define HYSTERESIS                                0x00
+#define DEBOUNCE                                  0x40
+#define TEST_MODE                                 0x00

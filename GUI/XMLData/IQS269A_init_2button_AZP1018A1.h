@@ -1,0 +1,19 @@
+/* Two-button demo settings for the IQS269A */
+#define SYSTEM_CONTROL_0                          0x04
+#define SYSTEM_CONTROL_1                          0x00
+#define CH0_SETUP                                 0x53
+#define CH1_SETUP                                 0x53
+#define CH0_ATI                                   0x40
+#define CH1_ATI                                   0x40
+#define CAP_CALC_SETUP                            0x00
+#define TIMEOUT_SETUP                             0x84
+#define TIMEOUT                                   0x20
+#define COUNT_LIMIT_LOW                           0xE8
+#define COUNT_LIMIT_HIGH                          0x03
+#define CHANNEL_SELECT                            0x03
+#define CHANNEL_ENABLE                            0x03
+#define PROX_THRESHOLD                            0x20
+#define PROX_THRESHOLD_HIGH                       0x00
+#define HYSTERESIS                                0x04
+#define DEBOUNCE                                  0x10
+#define TEST_MODE                                 0x00

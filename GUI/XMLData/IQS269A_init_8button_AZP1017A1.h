@@ -1,0 +1,19 @@
+/* Eight-button demo settings for the IQS269A */
+#define SYSTEM_CONTROL_0                          0x05
+#define SYSTEM_CONTROL_1                          0x00
+#define CH0_SETUP                                 0x33
+#define CH1_SETUP                                 0x33
+#define CH0_ATI                                   0x30
+#define CH1_ATI                                   0x30
+#define CAP_CALC_SETUP                            0x08
+#define TIMEOUT_SETUP                             0x42
+#define TIMEOUT                                   0x40
+#define COUNT_LIMIT_LOW                           0xF4
+#define COUNT_LIMIT_HIGH                          0x01
+#define CHANNEL_SELECT                            0xFF
+#define CHANNEL_ENABLE                            0xFF
+#define PROX_THRESHOLD                            0x40
+#define PROX_THRESHOLD_HIGH                       0x00
+#define HYSTERESIS                                0x07
+#define DEBOUNCE                                  0x40
+#define TEST_MODE                                 0x00
