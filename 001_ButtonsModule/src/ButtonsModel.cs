@@ -21,8 +21,8 @@ namespace ButtonsModule
         }
 
         /// <summary>
-        /// Keyed by XML element name of each togglebit button; Add throws on a duplicate key, so
-        /// rebuilding buttons twice without clearing this fails.
+        /// Keyed by XML element name of each togglebit button; CreateButtons clears it with the
+        /// button row before rebuilding.
         /// </summary>
         public Dictionary<string, SingleButtonModel> ButtonsDictionary = new Dictionary<string, SingleButtonModel>();
 

@@ -72,6 +72,7 @@ namespace ButtonsModule
         public void CreateButtons()
         {
             ButtonsPanel.Children.Clear();
+            ButtonsModel.buttonsModel.ButtonsDictionary.Clear();
 
             foreach (XmlNode buttonNode in ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Buttons").ChildNodes)
             {
@@ -213,10 +214,12 @@ namespace ButtonsModule
                             // at data[4 + n].
                             byte[] data = dev.I2CRead(address, n + 1);
 
-                            // 0x0E in data[1] aborts the click; this return skips re-enabling the
-                            // buttons and tree.
+                            // 0x0E in data[1] aborts the click; the buttons and tree are enabled
+                            // again first.
                             if (data[1] == 0x0e)
                             {
+                                ButtonsModel.buttonsModel.ButtonsEnabled = true;
+                                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
                             }
 
@@ -281,6 +284,8 @@ namespace ButtonsModule
 
                                 if (data[1] == 0x0e)
                                 {
+                                    ButtonsModel.buttonsModel.ButtonsEnabled = true;
+                                    TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                     return;
                                 }
 
@@ -313,6 +318,8 @@ namespace ButtonsModule
 
                             if (data[1] == 0x0e)
                             {
+                                ButtonsModel.buttonsModel.ButtonsEnabled = true;
+                                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
                             }
 
@@ -395,6 +402,8 @@ namespace ButtonsModule
 
                             if (data[1] == 0x0e)
                             {
+                                ButtonsModel.buttonsModel.ButtonsEnabled = true;
+                                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
                             }
 
@@ -513,8 +522,8 @@ namespace ButtonsModule
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded can fire again when the view is re-shown; building only once avoids duplicate
-            // dictionary keys.
+            // Loaded can fire again when the view is re-shown; the row is built on the first load
+            // only.
             if (!UserControlLoaded)
             {
                 CreateButtons();
@@ -543,9 +552,8 @@ namespace ButtonsModule
             var Buttons = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Buttons");
             try
             {
-                // Direct children include DropDownButton controls, which fail the cast; the empty
-                // catch then ends the loop silently.
-                foreach (Button button in ButtonsPanel.Children)
+                // Only the Button children are searched; DropDownButton controls are skipped.
+                foreach (Button button in ButtonsPanel.Children.OfType<Button>())
                 {
                     //Configure ack reset button color
                     if (button.Name.ToLower() == Buttons.Attributes["AckResetButtonID"]?.Value.ToLower())
@@ -566,7 +574,7 @@ namespace ButtonsModule
         {
             var Buttons = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Buttons");
 
-            foreach (Button button in ButtonsPanel.Children)
+            foreach (Button button in ButtonsPanel.Children.OfType<Button>())
             {
                 if (button.Name.ToLower() == Buttons.Attributes["AckResetButtonID"].Value.ToLower())
                 {
@@ -580,7 +588,7 @@ namespace ButtonsModule
         public void ClickATIAllButton()
         {
             var Buttons = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Buttons");
-            foreach (Button button in ButtonsPanel.Children)
+            foreach (Button button in ButtonsPanel.Children.OfType<Button>())
             {
                 if (button.Name.ToLower() == "aticommand")
                 {

@@ -9,13 +9,11 @@ using System.Xml;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Text;
-using Prism.Mvvm;
 using static CommonModule.ICModel;
 using System.Linq;
 using CommonModule;
 using System.Text.RegularExpressions;
 using Prism.Events;
-using static TreeSettingsModule.MemoryMapAssessment;
 using BarModule;
 using Prism.Regions;
 using System.Windows;
@@ -889,7 +887,7 @@ namespace TreeSettingsModule
                 case "TreeRadioDiscrete":
                     return propModel.RadioButtonNames[propModel.TreeRadioOptions.IndexOf(true)];
 
-                case "RadioDiscreteValuesDependant":
+                case "TreeRadioDiscreteDependant":
 
                     return propModel.RadioButtonNames[propModel.TreeRadioOptions.IndexOf(true)];
 

@@ -419,11 +419,6 @@ namespace TreeSettingsModule
                                         ToolTip = settingNode.Attributes["Tooltip"]?.Value
                                     };
 
-                                    if (settingNode.Attributes["SliderMin"] != null)
-                                    {
-                                        dg.SliderMin = int.Parse(settingNode.Attributes["SliderMin"].Value);
-                                    }
-
                                     UserControls.TreeByteTitle smallByteTitle = new UserControls.TreeByteTitle
                                     {
                                         Title = settingNode.Attributes["Name"].Value,
@@ -467,6 +462,10 @@ namespace TreeSettingsModule
 
                                     byteModel.Properties.Add(Pm);
                                     dg.property = Pm;
+                                    if (settingNode.Attributes["SliderMin"] != null)
+                                    {
+                                        dg.SliderMin = int.Parse(settingNode.Attributes["SliderMin"].Value);
+                                    }
                                     BindData(Pm, dg.TreeSlider, "TreeSlider", Slider.ValueProperty);
 
                                     if (dg.SliderMax < 255)
