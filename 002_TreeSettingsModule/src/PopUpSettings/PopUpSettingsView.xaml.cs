@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Controls;
 
 using CommonModule;
-using ModuleDataModelLibrary;
 using System.Xml;
 using System.Windows;
 using System.Windows.Data;
