@@ -17,7 +17,7 @@ namespace Xceed.Wpf.Toolkit
         /// The number shown; binds two-way by default.
         /// </summary>
         public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(int?), typeof(IntegerUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceValue));
+            DependencyProperty.Register("Value", typeof(int?), typeof(IntegerUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceToRange));
 
         /// <summary>
         /// The lowest Value allowed; none when null.
@@ -79,7 +79,7 @@ namespace Xceed.Wpf.Toolkit
             set { SetValue(TextBoxStyleProperty, value); }
         }
 
-        private static object CoerceValue(DependencyObject element, object value)
+        private static object CoerceToRange(DependencyObject element, object value)
         {
             IntegerUpDown upDown = (IntegerUpDown)element;
             int? number = (int?)value;
