@@ -12,6 +12,9 @@ namespace TreeSettingsModule.UserControls
     /// </summary>
     public class TextToColorConverter : IValueConverter
     {
+        /// <summary>
+        /// The highlight brush where the pattern matches the text, else a transparent one.
+        /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is string text && parameter is string pattern && Regex.IsMatch(text, pattern))

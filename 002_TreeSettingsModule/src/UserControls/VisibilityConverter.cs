@@ -10,6 +10,9 @@ namespace TreeSettingsModule.UserControls
     /// </summary>
     public class VisibilityConverter : IValueConverter
     {
+        /// <summary>
+        /// Visible for true, Collapsed for anything else.
+        /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return value is bool visible && visible ? Visibility.Visible : Visibility.Collapsed;
