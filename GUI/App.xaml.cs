@@ -1,4 +1,5 @@
 using BackEnd;
+using BarModule;
 using BaseModule;
 using ButtonsModule;
 using CommonModule;
@@ -43,6 +44,21 @@ namespace GUI
                 DeviceName = Path.GetFileName(fullPath).Replace("_GUI.xml", ""),
                 XMLDataPath = Path.GetDirectoryName(fullPath) + Path.DirectorySeparatorChar
             };
+
+            // The Bar module's series and one flag per bar over all series in order, which the
+            // tree sets after each read; an IC without a Bar module keeps zero series.
+            XmlNode barNode = document.SelectSingleNode("/IC/Modules/Bar");
+            if (barNode != null)
+            {
+                foreach (XmlNode series in barNode.ChildNodes)
+                {
+                    BarModel.barModel.AmountOfSeries++;
+                    foreach (XmlNode bar in series.ChildNodes)
+                    {
+                        BarModel.barModel.BarItemsActive.Add(false);
+                    }
+                }
+            }
 
             // Device 1 is the connected adapter that every module reads and writes through.
             DeviceDictionary.GetDevDict(1);

@@ -46,7 +46,7 @@ namespace TreeSettingsModule
             }
         }
 
-        private bool _dowritehfile;
+        private bool _dowritehfile = true;
         public bool DoWriteHFile
         {
             get { return _dowritehfile; }

@@ -1015,6 +1015,11 @@ namespace TreeSettingsModule
             TreeSettingsModel.treeModel.GenerateHFile();
         }
 
+        private void ExportSettingsCSVButton_Click(object sender, RoutedEventArgs e)
+        {
+            TreeSettingsModel.treeModel.WriteSettingParameterValuesToFile();
+        }
+
         private void ImportHFileButton_Click(object sender, RoutedEventArgs e)
         {
             TreeSettingsModel.treeModel.ImportHFile(true);

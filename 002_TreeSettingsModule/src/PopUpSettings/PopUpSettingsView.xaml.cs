@@ -132,10 +132,10 @@ namespace TreeSettingsModule.PopUpSettings
                     }
                     else
                     {
-                        // With no header, the first row of the block grid is removed, so what was
-                        // row 1 is now row 0. The RemoveAt(1) below then removes the row after it
-                        // and not the content row.
+                        // With no header, the header row and its border go, so the settings
+                        // take the block's only row.
                         blockView.BlockGrid.RowDefinitions.RemoveAt(0);
+                        blockView.HeaderBorder.Visibility = Visibility.Collapsed;
                     }
 
                     if (block.Attributes["Text"] != null)
@@ -149,11 +149,11 @@ namespace TreeSettingsModule.PopUpSettings
                     }
                     else
                     {
-                        // A block with neither text nor settings also drops its second row,
-                        // leaving no empty space.
+                        // A block with neither text nor settings also drops its content row, the
+                        // last one, leaving no empty space.
                         if (block.ChildNodes.Count == 0)
                         {
-                            blockView.BlockGrid.RowDefinitions.RemoveAt(1);
+                            blockView.BlockGrid.RowDefinitions.RemoveAt(blockView.BlockGrid.RowDefinitions.Count - 1);
                         }
                     }
 
