@@ -50,9 +50,9 @@ namespace GUI
             XmlNode barNode = document.SelectSingleNode("/IC/Modules/Bar");
             if (barNode != null)
             {
+                BarModel.barModel.AmountOfSeries = barNode.ChildNodes.Count;
                 foreach (XmlNode series in barNode.ChildNodes)
                 {
-                    BarModel.barModel.AmountOfSeries++;
                     foreach (XmlNode bar in series.ChildNodes)
                     {
                         BarModel.barModel.BarItemsActive.Add(false);
