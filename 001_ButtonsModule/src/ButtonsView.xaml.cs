@@ -214,10 +214,11 @@ namespace ButtonsModule
                             // at data[4 + n].
                             byte[] data = dev.I2CRead(address, n + 1);
 
-                            // 0x0E in data[1] aborts the click; the buttons and tree are enabled
-                            // again first.
+                            // 0x0E in data[1] aborts the click; the stop bit is turned back on and
+                            // the buttons and tree are enabled again first.
                             if (data[1] == 0x0e)
                             {
+                                dev.StopBitControl(CT210_constants.STOPBIT_CONTROL.ON);
                                 ButtonsModel.buttonsModel.ButtonsEnabled = true;
                                 TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
@@ -284,6 +285,7 @@ namespace ButtonsModule
 
                                 if (data[1] == 0x0e)
                                 {
+                                    dev.StopBitControl(CT210_constants.STOPBIT_CONTROL.ON);
                                     ButtonsModel.buttonsModel.ButtonsEnabled = true;
                                     TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                     return;
@@ -318,6 +320,7 @@ namespace ButtonsModule
 
                             if (data[1] == 0x0e)
                             {
+                                dev.StopBitControl(CT210_constants.STOPBIT_CONTROL.ON);
                                 ButtonsModel.buttonsModel.ButtonsEnabled = true;
                                 TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
@@ -334,13 +337,13 @@ namespace ButtonsModule
                                 if (ButtonClicked.Content.ToString() != button.Attributes["Name"].Value.Split('/')[1])
                                 {
                                     Xceed.Wpf.Toolkit.MessageBox.Show("Bit is already set. Click again if you want to clear bit.", "Toggle Bit Error", MessageBoxButton.OK, MessageBoxImage.Warning);
-                                    ButtonClicked.Content = button.Attributes["Name"].Value.Split('/')[1];
+                                    ButtonClicked.SetCurrentValue(ContentControl.ContentProperty, button.Attributes["Name"].Value.Split('/')[1]);
                                     IsButtonEnabled = false;
                                 }
                                 else
                                 {
                                     data[4 + n] = CommonFunctions.ClearBit(data[4 + n], bitindex);
-                                    ButtonClicked.Content = button.Attributes["Name"].Value.Split('/')[0];
+                                    ButtonClicked.SetCurrentValue(ContentControl.ContentProperty, button.Attributes["Name"].Value.Split('/')[0]);
 
                                     if (button.Name.ToLower() == "eventmode")
                                     {
@@ -361,13 +364,13 @@ namespace ButtonsModule
                                 if (ButtonClicked.Content.ToString() != button.Attributes["Name"].Value.Split('/')[0])
                                 {
                                     Xceed.Wpf.Toolkit.MessageBox.Show("Bit is already cleared. Click again if you want to set bit.", "Toggle Bit Error", MessageBoxButton.OK, MessageBoxImage.Warning);
-                                    ButtonClicked.Content = button.Attributes["Name"].Value.Split('/')[0];
+                                    ButtonClicked.SetCurrentValue(ContentControl.ContentProperty, button.Attributes["Name"].Value.Split('/')[0]);
                                     IsButtonEnabled = false;
                                 }
                                 else
                                 {
                                     data[4 + n] = CommonFunctions.SetBit(data[4 + n], bitindex);
-                                    ButtonClicked.Content = button.Attributes["Name"].Value.Split('/')[1];
+                                    ButtonClicked.SetCurrentValue(ContentControl.ContentProperty, button.Attributes["Name"].Value.Split('/')[1]);
 
                                     if (button.Name.ToLower() == "eventmode")
                                     {
@@ -402,6 +405,7 @@ namespace ButtonsModule
 
                             if (data[1] == 0x0e)
                             {
+                                dev.StopBitControl(CT210_constants.STOPBIT_CONTROL.ON);
                                 ButtonsModel.buttonsModel.ButtonsEnabled = true;
                                 TreeSettingsModel.treeModel.TreeButtonEnabled = true;
                                 return;
@@ -425,8 +429,7 @@ namespace ButtonsModule
                             //Go throuh combo box items
                             StringBuilder lastSelected = new StringBuilder();
                             int index = 0;
-                            // Checked items only set their bits; unchecked items leave bits as
-                            // read, so bits are never cleared here.
+                            // Checked items set their bits and unchecked items clear theirs.
                             foreach (CheckBox cb in comboBox.Items)
                             {
                                 if (cb.IsChecked.Value)
@@ -436,6 +439,7 @@ namespace ButtonsModule
                                 }
                                 else
                                 {
+                                    data[4 + n] = CommonFunctions.ClearBit(data[4 + n], tobeclearedbits[index]);
                                     lastSelected.Append("false,");
                                 }
                                 index++;
@@ -462,8 +466,14 @@ namespace ButtonsModule
                         await Task.Delay(ButtonsModel.buttonsModel.ATIDelay);
 
                         //read all here
-                        await TreeSettingsModel.treeModel.Read();
-                        MessageClass.PublishMessage("Settings read from device", Brushes.Green);
+                        if (await TreeSettingsModel.treeModel.Read())
+                        {
+                            MessageClass.PublishMessage("Settings read from device", Brushes.Green);
+                        }
+                        else
+                        {
+                            MessageClass.PublishMessage("Error reading from device", Brushes.Red);
+                        }
                     }
                     // Only the first node with a matching name is run.
                     break;
@@ -601,8 +611,8 @@ namespace ButtonsModule
 
         private void EditButton_Click(object sender, RoutedEventArgs e)
         {
-            // Adds a new Closing handler every time; repeats are harmless since each only cancels
-            // and hides.
+            // The Closing handler is removed before it is added, so the shared window keeps one.
+            EditButtonsWindow.Closing -= Window_Closing;
             EditButtonsWindow.Closing += Window_Closing;
             EditButtonsWindow.ShowDialog();
         }
