@@ -7,8 +7,8 @@ namespace TreeSettingsModule
 {
     /// <summary>
     /// One configurable setting in the settings tree. Only TreeCheck, TreeSlider,
-    /// UpdateOtherProperties and changes inside TreeRadioOptions notify views; the other properties
-    /// change silently.
+    /// UpdateOtherProperties and TreeRadioOptions, and changes inside it, notify views; the other
+    /// properties change silently.
     /// </summary>
     public class PropertyModel : INotifyPropertyChanged
     {
@@ -36,8 +36,7 @@ namespace TreeSettingsModule
         {
             _treeradiooptions = new ObservableCollection<bool>();
             // Every add, remove or replace in the radio-option list is reported as a
-            // TreeRadioOptions change. Only the list created here is hooked up, because the setter
-            // below does not subscribe a new list.
+            // TreeRadioOptions change; the setter below moves the subscription to a new list.
             _treeradiooptions.CollectionChanged += _treeradiooptions_CollectionChanged;
         }
 
@@ -101,7 +100,10 @@ namespace TreeSettingsModule
             }
             set
             {
+                _treeradiooptions.CollectionChanged -= _treeradiooptions_CollectionChanged;
                 _treeradiooptions = value;
+                _treeradiooptions.CollectionChanged += _treeradiooptions_CollectionChanged;
+                OnPropertyChanged("TreeRadioOptions");
             }
         }
 

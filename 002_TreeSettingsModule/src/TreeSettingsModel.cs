@@ -450,11 +450,16 @@ namespace TreeSettingsModule
 
                 j++;
 
-                // A reply whose second byte is 14 ends the read at once and returns false. Bytes
-                // already read are dropped and the bindings, snapshot and timer are left
-                // untouched.
+                // A reply whose second byte is 14 ends the read at once and returns false. The stop
+                // bit is cleared and paused streaming restarts; bytes already read are dropped and
+                // the bindings, snapshot and timer are left untouched.
                 if (temp[1] == 14)
                 {
+                    dev1.StopBitControl(CT210_constants.STOPBIT_CONTROL._UNSET);
+                    if (treeModel.DoStopStreamingDuringComms && ICModel.CurrentIC.IsStreaming)
+                    {
+                        ReStartStreamingClass.ReStartStreaming();
+                    }
                     return false;
                 }
 
@@ -472,20 +477,24 @@ namespace TreeSettingsModule
             parameters.Add(test);
             // Parameters go in as [TreeNode, replies] in this order. The DoWork handler casts them
             // by position.
+            tcs = new TaskCompletionSource<bool>();
             bgW_UpdateSettingsBindings.RunWorkerAsync(parameters);
 
 
-            // The 500 ms wait gives the background worker time to copy the read bytes into the
-            // dictionary before streaming restarts and the snapshot is taken.
-            await Task.Delay(500);
+            // Waits until the background worker has copied the read bytes into the dictionary,
+            // before streaming restarts and the panels and snapshot are taken; false when the
+            // copy failed.
+            bool updated = await tcs.Task;
 
-            if (treeModel.DoStopStreamingDuringComms && ICModel.CurrentIC.IsStreaming)
-            {
-                bgW_RestartStreaming.RunWorkerAsync();
-            }
+            bgW_RestartStreaming.RunWorkerAsync();
 
 
             treeModel.TreeButtonEnabled = true;
+
+            if (!updated)
+            {
+                return false;
+            }
 
             // The timer is stopped while the snapshot is copied, so no tick compares against a
             // half-built previous dictionary. Once restarted, ticks compare against the freshly
@@ -537,6 +546,7 @@ namespace TreeSettingsModule
 
         private void BgW_UpdateSettingsBindings_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            tcs.SetResult(e.Error == null);
         }
 
         private void BgW_UpdateSettingsBindings_DoWork(object sender, DoWorkEventArgs e)
@@ -1054,7 +1064,7 @@ namespace TreeSettingsModule
 
         }
 
-        public void ImportHFile(bool IsPrefixUsed)
+        public async void ImportHFile(bool IsPrefixUsed)
         {
 
             string fileName = null;
@@ -1076,7 +1086,14 @@ namespace TreeSettingsModule
 
             if (fileName != null)
             {
-                ReadHFile(fileName, IsPrefixUsed);
+                try
+                {
+                    await ReadHFile(fileName, IsPrefixUsed);
+                }
+                catch (Exception ex)
+                {
+                    MessageClass.PublishMessage("H File not imported: " + ex.Message, Brushes.Red);
+                }
             }
 
 

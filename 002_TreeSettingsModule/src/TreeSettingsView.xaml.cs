@@ -74,12 +74,15 @@ namespace TreeSettingsModule
 
         public void SetupTree()
         {
-            // The expand button is shown only when the IC description has a PopUpSettings node. It
-            // is never hidden again here, so after reloading an IC without that node the button
-            // stays visible.
+            // The expand button is shown only when the IC description has a PopUpSettings node,
+            // and hidden again when a reloaded IC has none.
             if (ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/PopUpSettings") != null)
             {
                 TreeSettingsModel.treeModel.ExpandButtonVisibility = Visibility.Visible;
+            }
+            else
+            {
+                TreeSettingsModel.treeModel.ExpandButtonVisibility = Visibility.Collapsed;
             }
 
             // The XML is expected to contain /IC/Modules/Tree. If that node is absent, TreeNode is
@@ -872,15 +875,15 @@ namespace TreeSettingsModule
             TreeSettingsModel.treeModel.TreeButtonEnabled = true;
         }
 
-        private async void WriteChangesWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void WriteChangesWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Write(true) writes only changed settings and returns false when there was nothing to
             // write. In that case no read-back is done.
             if (TreeSettingsModel.treeModel.Write(true))
             {
                 // The device is read back after writing so the tree shows what the chip actually
-                // holds.
-                if (await TreeSettingsModel.treeModel.Read())
+                // holds. The worker waits for the read, so it completes only after it.
+                if (TreeSettingsModel.treeModel.Read().Result)
                 {
                     MessageClass.PublishMessage("Changed settings block written to device", Brushes.Green);
                     // On devices whose name matches this check, a warning is shown when byte
@@ -888,7 +891,7 @@ namespace TreeSettingsModule
                     // same check follows every read, write and write-changes path.
                     if (ICModel.CurrentIC.DeviceName.Contains("IQS625") && ByteDictionary.GetByte("0x70_13").HexValue < 10)
                     {
-                        Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        tree_dispatcher.Invoke(() => Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning));
                     }
                 }
                 else
@@ -907,18 +910,23 @@ namespace TreeSettingsModule
             TreeSettingsModel.treeModel.TreeButtonEnabled = true;
         }
 
-        private async void WriteWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void WriteWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // Write(false) writes every setting, not only changed ones. Its return value is not
-            // checked, so the success message is published whatever it returns.
+            // Write(false) writes every setting, not only changed ones. A write that throws ends
+            // the worker, and success is published only when the read-back succeeds.
             TreeSettingsModel.treeModel.Write(false);
 
-            await TreeSettingsModel.treeModel.Read();
-
-            MessageClass.PublishMessage("Settings written to device", Brushes.Green);
-            if (ICModel.CurrentIC.DeviceName.Contains("IQS625") && ByteDictionary.GetByte("0x70_13").HexValue < 10)
+            if (TreeSettingsModel.treeModel.Read().Result)
             {
-                Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageClass.PublishMessage("Settings written to device", Brushes.Green);
+                if (ICModel.CurrentIC.DeviceName.Contains("IQS625") && ByteDictionary.GetByte("0x70_13").HexValue < 10)
+                {
+                    tree_dispatcher.Invoke(() => Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning));
+                }
+            }
+            else
+            {
+                MessageClass.PublishMessage("Error reading from device", Brushes.Red);
             }
         }
 
@@ -927,13 +935,19 @@ namespace TreeSettingsModule
             TreeSettingsModel.treeModel.TreeButtonEnabled = true;
         }
 
-        private async void ReadWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void ReadWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            await TreeSettingsModel.treeModel.Read();
-            MessageClass.PublishMessage("Settings read from device", Brushes.Green);
-            if (ICModel.CurrentIC.DeviceName.Contains("IQS625") && ByteDictionary.GetByte("0x70_13").HexValue < 10)
+            if (TreeSettingsModel.treeModel.Read().Result)
             {
-                Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageClass.PublishMessage("Settings read from device", Brushes.Green);
+                if (ICModel.CurrentIC.DeviceName.Contains("IQS625") && ByteDictionary.GetByte("0x70_13").HexValue < 10)
+                {
+                    tree_dispatcher.Invoke(() => Xceed.Wpf.Toolkit.MessageBox.Show("The Interval UI Divider is <10 and should be >=10", "Interval UI Divider Warning", MessageBoxButton.OK, MessageBoxImage.Warning));
+                }
+            }
+            else
+            {
+                MessageClass.PublishMessage("Error reading from device", Brushes.Red);
             }
         }
 
@@ -988,9 +1002,8 @@ namespace TreeSettingsModule
 
         private void EditTreeButton_Click(object sender, RoutedEventArgs e)
         {
-            // A new Closing handler is attached on every click, so after n opens the handler runs
-            // n times. It only cancels the close and hides the window, so repeats have no further
-            // effect.
+            // The Closing handler is removed before it is added, so the shared window keeps one.
+            EditTreeWindow.Closing -= new CancelEventHandler(Window_Closing);
             EditTreeWindow.Closing += new CancelEventHandler(Window_Closing);
             EditTreeWindow.ShowDialog();
         }
@@ -1060,8 +1073,10 @@ namespace TreeSettingsModule
             PopUpSettingsWindow.MinWidth = double.Parse(PopUpSettings.Attributes["WindowWidth"].Value, CultureInfo.InvariantCulture);
             PopUpSettingsWindow.Height = double.Parse(PopUpSettings.Attributes["WindowHeight"].Value, CultureInfo.InvariantCulture);
             PopUpSettingsWindow.MinHeight = double.Parse(PopUpSettings.Attributes["WindowHeight"].Value, CultureInfo.InvariantCulture);
-            // Handlers are added on each click, so they accumulate. Closing stays correct because
-            // it only cancels and hides.
+            // The handlers are removed before they are added, so the shared window keeps one of
+            // each.
+            PopUpSettingsWindow.Closing -= new CancelEventHandler(PopUpSettingsWindow_Closing);
+            PopUpSettingsWindow.Deactivated -= new EventHandler(PopUpSettingsWindow_Deactivated);
             PopUpSettingsWindow.Closing += new CancelEventHandler(PopUpSettingsWindow_Closing);
             PopUpSettingsWindow.Deactivated += new EventHandler(PopUpSettingsWindow_Deactivated);
             PopUpSettingsWindow.Show();
@@ -1088,10 +1103,17 @@ namespace TreeSettingsModule
             if (Xceed.Wpf.Toolkit.MessageBox.Show("Do you want to load the last settings written to the chip?", "Recent Settings", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 // The recent-settings file path is built as XMLDataPath + DeviceName +
-                // "_RecentSettings.h". The link is hidden only after the load is awaited, and only
-                // when the user answers Yes.
-                await TreeSettingsModel.treeModel.ReadHFile(ICModel.CurrentIC.XMLDataPath + ICModel.CurrentIC.DeviceName + "_RecentSettings.h", false);
-                TreeSettingsModel.treeModel.LoadLastSettingsVisibility = Visibility.Collapsed;
+                // "_RecentSettings.h". The link is hidden only after the load succeeds, and only
+                // when the user answers Yes; a failed load is shown.
+                try
+                {
+                    await TreeSettingsModel.treeModel.ReadHFile(ICModel.CurrentIC.XMLDataPath + ICModel.CurrentIC.DeviceName + "_RecentSettings.h", false);
+                    TreeSettingsModel.treeModel.LoadLastSettingsVisibility = Visibility.Collapsed;
+                }
+                catch (Exception ex)
+                {
+                    MessageClass.PublishMessage("H File not imported: " + ex.Message, Brushes.Red);
+                }
             }
         }
 

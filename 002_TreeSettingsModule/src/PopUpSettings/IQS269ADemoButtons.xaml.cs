@@ -24,7 +24,7 @@ namespace TreeSettingsModule.PopUpSettings
         private void IQS269A_2Button_Demo_Button_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // The tree buttons stay disabled until the worker's DoWork sets this back to true
-            // after the demo finishes.
+            // after the demo finishes or fails.
             TreeSettingsModel.treeModel.TreeButtonEnabled = false;
             // Throws if this worker is still busy, so a second click on the same button while its
             // demo runs raises InvalidOperationException.
@@ -68,40 +68,70 @@ namespace TreeSettingsModule.PopUpSettings
 
         /// <summary>
         /// Because DoWork is async void, the worker counts as finished at the first await, so
-        /// IsBusy and completion events don't track the demo.
+        /// IsBusy and completion events don't track the demo; a failure is caught here and shown.
         /// </summary>
         private async void BackgroundWorker_3CoilDemo_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_Linearised_v2.h", false);
-            // The chip is reset-acknowledged before autocalibration so the later read reflects the
-            // freshly loaded settings.
-            SetAckResetIQS269A();
-            await SetATIAllandReadIQS269A();
-            TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            try
+            {
+                await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_Linearised_v2.h", false);
+                // The chip is reset-acknowledged before autocalibration so the later read reflects
+                // the freshly loaded settings.
+                SetAckResetIQS269A();
+                await SetATIAllandReadIQS269A();
+            }
+            catch (Exception ex)
+            {
+                CommonModule.MessageClass.PublishMessage("Demo settings not loaded: " + ex.Message, System.Windows.Media.Brushes.Red);
+            }
+            finally
+            {
+                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            }
         }
 
         private async void BackgroundWorker_8ButtonDemo_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_init_8button_AZP1017A1.h", false);
-            SetAckResetIQS269A();
-            await SetATIAllandReadIQS269A();
-            DeviceWrapper device = DeviceDictionary.GetDevDict(1);
-            // The read result carries four bytes ahead of the register data, so the value of
-            // register 0xF5 is at index 4.
-            byte[] tempArray = device.I2CRead("0XF5", 1);
-            device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
-            TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            try
+            {
+                await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_init_8button_AZP1017A1.h", false);
+                SetAckResetIQS269A();
+                await SetATIAllandReadIQS269A();
+                DeviceWrapper device = DeviceDictionary.GetDevDict(1);
+                // The read result carries four bytes ahead of the register data, so the value of
+                // register 0xF5 is at index 4.
+                byte[] tempArray = device.I2CRead("0XF5", 1);
+                device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
+            }
+            catch (Exception ex)
+            {
+                CommonModule.MessageClass.PublishMessage("Demo settings not loaded: " + ex.Message, System.Windows.Media.Brushes.Red);
+            }
+            finally
+            {
+                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            }
         }
 
         private async void BackgroundWorker_2ButtonDemo_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_init_2button_AZP1018A1.h", false);
-            SetAckResetIQS269A();
-            await SetATIAllandReadIQS269A();
-            DeviceWrapper device = DeviceDictionary.GetDevDict(1);
-            byte[] tempArray = device.I2CRead("0XF5", 1);
-            device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
-            TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            try
+            {
+                await TreeSettingsModel.treeModel.ReadHFile(CommonModule.ICModel.CurrentIC.XMLDataPath + "IQS269A_init_2button_AZP1018A1.h", false);
+                SetAckResetIQS269A();
+                await SetATIAllandReadIQS269A();
+                DeviceWrapper device = DeviceDictionary.GetDevDict(1);
+                byte[] tempArray = device.I2CRead("0XF5", 1);
+                device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
+            }
+            catch (Exception ex)
+            {
+                CommonModule.MessageClass.PublishMessage("Demo settings not loaded: " + ex.Message, System.Windows.Media.Brushes.Red);
+            }
+            finally
+            {
+                TreeSettingsModel.treeModel.TreeButtonEnabled = true;
+            }
         }
 
         #region support methods

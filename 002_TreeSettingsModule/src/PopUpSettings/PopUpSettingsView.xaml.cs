@@ -194,14 +194,13 @@ namespace TreeSettingsModule.PopUpSettings
                         }
                     }
 
-                    // The default is vertical: with no SettingOrientation, no row definitions are
-                    // added, so every setting uses row 0 of the settings grid and they overlap
-                    // unless there is only one.
+                    // The default is vertical: with no SettingOrientation, each setting gets its
+                    // own row, as with "vertical".
                     bool isVertical = true;
 
-                    if (block.Attributes["SettingOrientation"] != null)
+                    if (block.Attributes["SettingOrientation"] != null | isVertical)
                     {
-                        if (block.Attributes["SettingOrientation"].Value.ToLower() == "horizontal")
+                        if (block.Attributes["SettingOrientation"]?.Value.ToLower() == "horizontal")
                         {
                             // One column per setting: Auto for all but the last, which is
                             // star-sized to take the remaining width. Example: three settings give
@@ -219,7 +218,7 @@ namespace TreeSettingsModule.PopUpSettings
                             }
                             isVertical = false;
                         }
-                        else if (block.Attributes["SettingOrientation"].Value.ToLower() == "vertical" | isVertical)
+                        else if (block.Attributes["SettingOrientation"]?.Value.ToLower() == "vertical" | isVertical)
                         {
                             for (int i = 0; i < block.ChildNodes.Count; i++)
                             {

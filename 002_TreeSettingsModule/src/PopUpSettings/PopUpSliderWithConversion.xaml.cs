@@ -75,7 +75,9 @@ namespace TreeSettingsModule.PopUpSettings
                 }
             }
             
-            if(UpdateOtherProperties)
+            // The setting's own flag is read, as a dependent slider may register after this one
+            // has loaded; before its path is set there is nothing to update.
+            if(UpdateOtherProperties || SettingNodePath != null && GetPropertyModelByNode(SettingNodePath).UpdateOtherProperties)
             {
                 var model = GetPropertyModelByNode(SettingNodePath);
                 foreach (var item in model.PropertiesToUpdate)

@@ -105,8 +105,9 @@ namespace TreeSettingsModule.UserControls
                 }
             }
             // Raising Loaded on dependent sliders makes them recompute their text from this new
-            // value.
-            if (UpdateOtherProperties == true)
+            // value. The setting's own flag is read, as a dependent slider may register after this
+            // one has loaded.
+            if (property.UpdateOtherProperties == true)
             {
                 foreach (UIElement uiElement in GetPropertyModelByNode(SettingNodePath).PropertiesToUpdate)
                 {
