@@ -254,9 +254,9 @@ namespace TreeSettingsModule
                 XmlNode xResolutionNode = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Tree/" + trackNode.Attributes["XResolution"].Value);
                 XmlNode yResolutionNode = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Tree/" + trackNode.Attributes["YResolution"].Value);
 
-                var ByteModelhXRes = ByteDictionary.GetByte(xResolutionNode.ParentNode.Attributes["Address"].Value);
+                var xResolutionByte = ByteDictionary.GetByte(xResolutionNode.ParentNode.Attributes["Address"].Value);
 
-                foreach (var item in ByteModelhXRes.Properties)
+                foreach (var item in xResolutionByte.Properties)
                 {
                     if (item.Name == xResolutionNode.Name)
                     {
@@ -267,9 +267,9 @@ namespace TreeSettingsModule
 
                 }
 
-                var ByteModelhYRes = ByteDictionary.GetByte(yResolutionNode.ParentNode.Attributes["Address"].Value);
+                var yResolutionByte = ByteDictionary.GetByte(yResolutionNode.ParentNode.Attributes["Address"].Value);
 
-                foreach (var item in ByteModelhYRes.Properties)
+                foreach (var item in yResolutionByte.Properties)
                 {
                     if (item.Name == yResolutionNode.Name)
                     {
@@ -408,7 +408,7 @@ namespace TreeSettingsModule
             DeviceWrapper dev1 = DeviceDictionary.GetDevDict(1);
 
 
-            List<byte[]> test = new List<byte[]>();
+            List<byte[]> readData = new List<byte[]>();
             XmlNode TreeNode = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Tree");
 
 
@@ -463,7 +463,7 @@ namespace TreeSettingsModule
                     return false;
                 }
 
-                test.Add(temp);
+                readData.Add(temp);
 
             }
 
@@ -474,7 +474,7 @@ namespace TreeSettingsModule
 
             List<object> parameters = new List<object>();
             parameters.Add(TreeNode);
-            parameters.Add(test);
+            parameters.Add(readData);
             // Parameters go in as [TreeNode, replies] in this order. The DoWork handler casts them
             // by position.
             tcs = new TaskCompletionSource<bool>();
@@ -532,7 +532,7 @@ namespace TreeSettingsModule
                     // Each reply holds its data from offset 4 onward. Byte j of a block goes to
                     // key "0x<start>_<j>". For example, StartAddress "0x40" with 3 children fills
                     // 0x40_0, 0x40_1 and 0x40_2 from reply[4], reply[5] and reply[6].
-                    ByteDictionary.GetByte("0x" + StartAddress + "_" + j).HexValue = (byte)ReadData[i][4 + j];
+                    ByteDictionary.GetByte("0x" + StartAddress + "_" + j).HexValue = ReadData[i][4 + j];
 
                     ByteDictionary.GetByte("0x" + StartAddress + "_" + j).CalculatePropertiesFromHexValue();
 
@@ -758,8 +758,7 @@ namespace TreeSettingsModule
                 // After every write the current values are saved as "<device>_RecentSettings.h"
                 // without the prefix. ReadHFile can import that file again with the prefix turned
                 // off.
-                string x = ICModel.CurrentIC.XMLDataPath + ICModel.CurrentIC.DeviceName + "_RecentSettings.h";
-                WriteHFile(x, false);
+                WriteHFile(ICModel.CurrentIC.XMLDataPath + ICModel.CurrentIC.DeviceName + "_RecentSettings.h", false);
 
 
                 treeModel.LoadLastSettingsVisibility = Visibility.Hidden;
@@ -797,14 +796,14 @@ namespace TreeSettingsModule
             // The filter offers CSV only, even though DefaultExt is ".h".
             saveFileDialog.Filter = "CSV files (.csv)|*.csv";
 
-            string helpme = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            saveFileDialog.InitialDirectory = helpme + "\\Obvevo\\Resources";
+            string mydocs = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            saveFileDialog.InitialDirectory = mydocs + "\\Obvevo\\Resources";
 
-            string tryme;
+            string fileName;
 
             if (saveFileDialog.ShowDialog() == true)
             {
-                tryme = saveFileDialog.FileName;
+                fileName = saveFileDialog.FileName;
 
 
             }
@@ -814,15 +813,15 @@ namespace TreeSettingsModule
             }
 
             //MAKE TEXT FILE
-            File.WriteAllText(tryme, string.Empty);
+            File.WriteAllText(fileName, string.Empty);
 
             // "sep=;" on the first line tells spreadsheet programs that the columns are split by
             // semicolons.
-            File.AppendAllText(tryme, "sep=;");
-            File.AppendAllText(tryme, Environment.NewLine);
+            File.AppendAllText(fileName, "sep=;");
+            File.AppendAllText(fileName, Environment.NewLine);
 
-            File.AppendAllText(tryme, "Address;Byte Name;Setting Name;Setting Value");
-            File.AppendAllText(tryme, Environment.NewLine);
+            File.AppendAllText(fileName, "Address;Byte Name;Setting Name;Setting Value");
+            File.AppendAllText(fileName, Environment.NewLine);
 
             //GET TREENODE which stores the dictionary value keys
             XmlNode TreeNode = ICModel.CurrentIC.ICDocument.DocumentElement.SelectSingleNode("/IC/Modules/Tree");
@@ -851,7 +850,7 @@ namespace TreeSettingsModule
 
             // Rows are appended after the header lines that were already written, in the order the
             // dictionary enumerates them.
-            using (StreamWriter sw = new StreamWriter(tryme, true))
+            using (StreamWriter sw = new StreamWriter(fileName, true))
             {
                 foreach (string item in data)
                 {
@@ -917,17 +916,14 @@ namespace TreeSettingsModule
 
 
             //GET CUSTOMDOCUMENTSPATH
-            string helpme = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            saveFileDialog.InitialDirectory = helpme + "\\Obvevo\\Resources";
+            string mydocs = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            saveFileDialog.InitialDirectory = mydocs + "\\Obvevo\\Resources";
 
 
 
-            string tryme;
             if (saveFileDialog.ShowDialog() == true)
             {
-                tryme = saveFileDialog.FileName;
-
-                WriteHFile(tryme, true);
+                WriteHFile(saveFileDialog.FileName, true);
 
                 MessageClass.PublishMessage("Exported H File", Brushes.Green);
 

@@ -101,7 +101,7 @@ namespace TreeSettingsModule.PopUpSettings
                 // The read result carries four bytes ahead of the register data, so the value of
                 // register 0xF5 is at index 4.
                 byte[] tempArray = device.I2CRead("0XF5", 1);
-                device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
+                device.CommsWrite("0XF5", new byte[] { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }); //set force sync
             }
             catch (Exception ex)
             {
@@ -122,7 +122,7 @@ namespace TreeSettingsModule.PopUpSettings
                 await SetATIAllandReadIQS269A();
                 DeviceWrapper device = DeviceDictionary.GetDevDict(1);
                 byte[] tempArray = device.I2CRead("0XF5", 1);
-                device.CommsWrite("0XF5", new System.Collections.Generic.List<byte> { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }.ToArray()); //set force sync
+                device.CommsWrite("0XF5", new byte[] { CommonModule.CommonFunctions.SetBit(tempArray[4], 7) }); //set force sync
             }
             catch (Exception ex)
             {
@@ -150,10 +150,10 @@ namespace TreeSettingsModule.PopUpSettings
 
             //get process control bytes because we only need to write one byte and do not want to change the other byte, which may have other options enabled
             byte[] tempArray = CurrentWrapper.I2CRead("0X80", 2);
-            CurrentWrapper.CommsWrite("0x8B", new System.Collections.Generic.List<byte> { tempArray[4], 0XFF }.ToArray()); //write channel select. all channels selected
+            CurrentWrapper.CommsWrite("0x8B", new byte[] { tempArray[4], 0XFF }); //write channel select. all channels selected
             CurrentWrapper.StopBitControl(CT210_constants.STOPBIT_CONTROL.DISABLED);
 
-            CurrentWrapper.CommsWrite("0x80", new System.Collections.Generic.List<byte> { tempArray[4], CommonModule.CommonFunctions.SetBit(tempArray[5], 2) }.ToArray()); //write autocomp all
+            CurrentWrapper.CommsWrite("0x80", new byte[] { tempArray[4], CommonModule.CommonFunctions.SetBit(tempArray[5], 2) }); //write autocomp all
             // Gives autocalibration 500 ms to complete before the settings are read back.
             await Task.Delay(500);
 
@@ -168,7 +168,7 @@ namespace TreeSettingsModule.PopUpSettings
 
             byte[] tempArray = device.I2CRead("0X80", 2); //get process control bytes because we only need to write one byte and do not want to change the other byte, which may have other options enabled setack bit
             // Rewrites the first byte unchanged and sets only bit 0 of the second.
-            device.CommsWrite("0X80", new System.Collections.Generic.List<byte> { tempArray[4], CommonModule.CommonFunctions.SetBit(tempArray[5], 0) }.ToArray()); //set ACK Reset
+            device.CommsWrite("0X80", new byte[] { tempArray[4], CommonModule.CommonFunctions.SetBit(tempArray[5], 0) }); //set ACK Reset
         }
 
 

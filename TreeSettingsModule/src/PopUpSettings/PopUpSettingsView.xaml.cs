@@ -239,7 +239,7 @@ namespace TreeSettingsModule.PopUpSettings
 
                     // Counts settings placed so far and gives the row or column index for the next
                     // one, matching the definitions added above.
-                    int orientation = 0;
+                    int settingIndex = 0;
                     foreach (XmlNode setting in block.ChildNodes)
                     {
                         // Setting paths are relative to /IC/Modules/Tree. For copied tabs the path
@@ -266,13 +266,13 @@ namespace TreeSettingsModule.PopUpSettings
                                 blockView.SettingsGrid.Children.Add(checkBox);
                                 if (isVertical == true)
                                 {
-                                    checkBox.SetValue(Grid.RowProperty, orientation);
+                                    checkBox.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    checkBox.SetValue(Grid.ColumnProperty, orientation);
+                                    checkBox.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 // The tree node's parent carries the register address; the
                                 // matching PropertyModel is found by comparing its Name to the
@@ -301,13 +301,13 @@ namespace TreeSettingsModule.PopUpSettings
                                 blockView.SettingsGrid.Children.Add(radioStackPanel);
                                 if (isVertical == true)
                                 {
-                                    radioStackPanel.SetValue(Grid.RowProperty, orientation);
+                                    radioStackPanel.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    radioStackPanel.SetValue(Grid.ColumnProperty, orientation);
+                                    radioStackPanel.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 for (int i = 0; i < int.Parse(treeNode.Attributes["AmountOfOptions"].Value); i++)
                                 {
@@ -351,13 +351,13 @@ namespace TreeSettingsModule.PopUpSettings
                                 blockView.SettingsGrid.Children.Add(comboBoxStackPanel);
                                 if (isVertical == true)
                                 {
-                                    comboBoxStackPanel.SetValue(Grid.RowProperty, orientation);
+                                    comboBoxStackPanel.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    comboBoxStackPanel.SetValue(Grid.ColumnProperty, orientation);
+                                    comboBoxStackPanel.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 for (int i = 0; i < int.Parse(treeNode.Attributes["AmountOfOptions"].Value); i++)
                                 {
@@ -395,13 +395,13 @@ namespace TreeSettingsModule.PopUpSettings
                                 blockView.SettingsGrid.Children.Add(slider);
                                 if (isVertical == true)
                                 {
-                                    slider.SetValue(Grid.RowProperty, orientation);
+                                    slider.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    slider.SetValue(Grid.ColumnProperty, orientation);
+                                    slider.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 foreach (PropertyModel property in ByteDictionary.GetByte(treeNode.ParentNode.Attributes["Address"].Value).Properties)// go through all properties of the byte
                                 {
@@ -426,13 +426,13 @@ namespace TreeSettingsModule.PopUpSettings
                                 blockView.SettingsGrid.Children.Add(multiByteSlider);
                                 if (isVertical == true)
                                 {
-                                    multiByteSlider.SetValue(Grid.RowProperty, orientation);
+                                    multiByteSlider.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    multiByteSlider.SetValue(Grid.ColumnProperty, orientation);
+                                    multiByteSlider.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 foreach (PropertyModel property in ByteDictionary.GetByte(treeNode.ParentNode.Attributes["Address"].Value).Properties)// go through all properties of the byte
                                 {
@@ -454,45 +454,44 @@ namespace TreeSettingsModule.PopUpSettings
                                     SettingNodePath = treeNode.ParentNode.ParentNode.Name + "/" + treeNode.ParentNode.Name + "/" + treeNode.Name
                                 };
 
-                                PopUpSliderWithConversion sliderWithConversionView = sliderWithConversion;
-                                sliderWithConversionView.Header.Text = treeNode.Attributes["Name"].Value;
-                                sliderWithConversionView.ToolTip = treeNode.Attributes["Tooltip"]?.Value;
-                                blockView.SettingsGrid.Children.Add(sliderWithConversionView);
+                                sliderWithConversion.Header.Text = treeNode.Attributes["Name"].Value;
+                                sliderWithConversion.ToolTip = treeNode.Attributes["Tooltip"]?.Value;
+                                blockView.SettingsGrid.Children.Add(sliderWithConversion);
                                 if (isVertical == true)
                                 {
-                                    sliderWithConversionView.SetValue(Grid.RowProperty, orientation);
+                                    sliderWithConversion.SetValue(Grid.RowProperty, settingIndex);
                                 }
                                 else
                                 {
-                                    sliderWithConversionView.SetValue(Grid.ColumnProperty, orientation);
+                                    sliderWithConversion.SetValue(Grid.ColumnProperty, settingIndex);
                                 }
-                                orientation++;
+                                settingIndex++;
 
                                 // Only "Multiply" and "Percentage" set a conversion factor; any
                                 // other TypeOfConversion leaves the view's defaults and applies
                                 // only AddValue.
                                 if (treeNode.Attributes["TypeOfConversion"].Value == "Multiply")
                                 {
-                                    sliderWithConversionView.MultiplicationValue = double.Parse(treeNode.Attributes["MultiplyWith"].Value, CultureInfo.InvariantCulture);
+                                    sliderWithConversion.MultiplicationValue = double.Parse(treeNode.Attributes["MultiplyWith"].Value, CultureInfo.InvariantCulture);
                                     if (treeNode.Attributes["MultiplyWithNode"] != null)
                                     {
-                                        sliderWithConversionView.MultiplicationValueNode = treeNode.Attributes["MultiplyWithNode"].Value;
+                                        sliderWithConversion.MultiplicationValueNode = treeNode.Attributes["MultiplyWithNode"].Value;
                                     }
                                 }
                                 else if (treeNode.Attributes["TypeOfConversion"].Value == "Percentage")
                                 {
-                                    sliderWithConversionView.PercentageDivideValue = double.Parse(treeNode.Attributes["DivideWith"].Value, CultureInfo.InvariantCulture);
+                                    sliderWithConversion.PercentageDivideValue = double.Parse(treeNode.Attributes["DivideWith"].Value, CultureInfo.InvariantCulture);
                                 }
 
                                 // The offset defaults to 0 when there is no Add attribute.
-                                sliderWithConversionView.AddValue = double.Parse(treeNode.Attributes["Add"]?.Value ?? "0", CultureInfo.InvariantCulture);
+                                sliderWithConversion.AddValue = double.Parse(treeNode.Attributes["Add"]?.Value ?? "0", CultureInfo.InvariantCulture);
 
 
                                 foreach (PropertyModel property in ByteDictionary.GetByte(treeNode.ParentNode.Attributes["Address"].Value).Properties)// go through all properties of the byte
                                 {
                                     if (property.Name == treeNode.Name)// if its the right bit
                                     {
-                                        BindData(property, sliderWithConversionView.TreeSlider, "TreeSlider", Slider.ValueProperty);
+                                        BindData(property, sliderWithConversion.TreeSlider, "TreeSlider", Slider.ValueProperty);
                                         break; // everything is found break out
                                     }
                                 }

@@ -52,13 +52,13 @@ namespace TreeSettingsModule.PopUpSettings
 
         private void TreeSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            var added = 0.0;
+            var multiplier = 0.0;
             if (MultiplicationValueNode != null)
             {
-                added = GetPropertyModelByNode(MultiplicationValueNode).TreeSlider;
-                // Rounds to a whole number; e.g. value 10, multiplier 2, linked value 3, add 1
-                // gives 61.
-                FinalVal.Text = Math.Round((TreeSlider.Value * MultiplicationValue) * added + AddValue) + " " + Unit;
+                multiplier = GetPropertyModelByNode(MultiplicationValueNode).TreeSlider;
+                // Rounds to a whole number; e.g. value 10, MultiplicationValue 2, linked multiplier
+                // 3, add 1 gives 61.
+                FinalVal.Text = Math.Round((TreeSlider.Value * MultiplicationValue) * multiplier + AddValue) + " " + Unit;
             }
             else
             {
@@ -91,7 +91,7 @@ namespace TreeSettingsModule.PopUpSettings
 
         private void TreeSlider_Loaded(object sender, RoutedEventArgs e)
         {
-            var added = 0.0;
+            var multiplier = 0.0;
             var model = GetPropertyModelByNode(SettingNodePath);
 
             // Only ever switched on here, never back off.
@@ -102,16 +102,16 @@ namespace TreeSettingsModule.PopUpSettings
 
             if (MultiplicationValueNode != null)
             {
-                var getmodel = GetPropertyModelByNode(MultiplicationValueNode);
-                added = getmodel.TreeSlider;
+                var multiplierProperty = GetPropertyModelByNode(MultiplicationValueNode);
+                multiplier = multiplierProperty.TreeSlider;
                 // Loaded can fire again, including when a linked setting raises it, so done keeps
                 // this slider from being added to the list more than once.
                 if (!done)
                 { 
-                    getmodel.UpdateOtherProperties = true;
-                    getmodel.PropertiesToUpdate.Add((Slider)sender); 
+                    multiplierProperty.UpdateOtherProperties = true;
+                    multiplierProperty.PropertiesToUpdate.Add((Slider)sender); 
                 }
-                FinalVal.Text = Math.Round((TreeSlider.Value * MultiplicationValue) * added + AddValue) + " " + Unit;
+                FinalVal.Text = Math.Round((TreeSlider.Value * MultiplicationValue) * multiplier + AddValue) + " " + Unit;
             }
             else
             {
