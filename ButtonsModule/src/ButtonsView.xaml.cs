@@ -397,7 +397,7 @@ namespace ButtonsModule
                         if (button.Attributes["Action"].Value.ToLower() == "dropdown")
                         {
                             //get bits
-                            List<int> tobeclearedbits = button.Attributes["BitIndices"].Value.Split(',').ToList().Select(s => Convert.ToInt32(s)).ToList();
+                            List<int> bitIndices = button.Attributes["BitIndices"].Value.Split(',').ToList().Select(s => Convert.ToInt32(s)).ToList();
                             string address = button.Attributes["Address"].Value.Contains("_") ? button.Attributes["Address"].Value.Split('_')[0].Split('x')[1] : button.Attributes["Address"].Value.Split('x')[1];
                             int n = int.Parse(button.Attributes["Address"].Value.Contains("_") ? button.Attributes["Address"].Value.Split('_')[1] : "0");
 
@@ -434,12 +434,12 @@ namespace ButtonsModule
                             {
                                 if (cb.IsChecked.Value)
                                 {
-                                    data[4 + n] = CommonFunctions.SetBit(data[4 + n], tobeclearedbits[index]);
+                                    data[4 + n] = CommonFunctions.SetBit(data[4 + n], bitIndices[index]);
                                     lastSelected.Append("true,");
                                 }
                                 else
                                 {
-                                    data[4 + n] = CommonFunctions.ClearBit(data[4 + n], tobeclearedbits[index]);
+                                    data[4 + n] = CommonFunctions.ClearBit(data[4 + n], bitIndices[index]);
                                     lastSelected.Append("false,");
                                 }
                                 index++;
@@ -503,7 +503,7 @@ namespace ButtonsModule
 
                     int n = int.Parse(button.Attributes["Address"].Value.Contains("_") ? button.Attributes["Address"].Value.Split('_')[1] : "0");
                     byte[] data = dev.I2CRead(address, n + 1);
-                    SingleButtonModel singlebuttonmodel = new SingleButtonModel();
+                    SingleButtonModel singlebuttonmodel;
 
                     // Assumes every togglebit node was registered in CreateButtons; if not,
                     // TryGetValue leaves null and the next assignment throws.
