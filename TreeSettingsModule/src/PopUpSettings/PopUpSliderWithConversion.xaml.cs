@@ -77,9 +77,10 @@ namespace TreeSettingsModule.PopUpSettings
             
             // The setting's own flag is read, as a dependent slider may register after this one
             // has loaded; before its path is set there is nothing to update.
-            if(UpdateOtherProperties || SettingNodePath != null && GetPropertyModelByNode(SettingNodePath).UpdateOtherProperties)
+            // The setting is looked up once, for the test and for its dependent sliders.
+            var model = SettingNodePath != null ? GetPropertyModelByNode(SettingNodePath) : null;
+            if(UpdateOtherProperties || SettingNodePath != null && model.UpdateOtherProperties)
             {
-                var model = GetPropertyModelByNode(SettingNodePath);
                 foreach (var item in model.PropertiesToUpdate)
                 {
                     // Raising Loaded on each dependent slider reruns its TreeSlider_Loaded, which
